@@ -141,6 +141,11 @@ public class More_Games : MonoBehaviour {
 		StartCoroutine(InfoPanelActive());
 	}
 
+	public void ShowRateUs()
+	{
+		StartCoroutine(RateUsPanelActive());
+	}
+
 	public void InfoPanelInActive()
 	{
 		StartCoroutine(InfoPanelInactive());
