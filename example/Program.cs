@@ -69,7 +69,7 @@ public static class Host
         }
     }
 
-    // A UI button's click: a public method of the active script of that name, then the frame goes on.
+    // A UI button's click, in the next frame: a public method of the active script of that name.
     static string Click(string target, int? number)
     {
         var parts = target.Split('.');
@@ -84,8 +84,7 @@ public static class Host
         {
             return parts[0] + " has no button " + target.Substring(parts[0].Length) + (number == null ? "" : " that takes a number");
         }
-        method.Invoke(script, number == null ? null : new object[] { number.Value });
-        Engine.Step(FrameTime);
+        Engine.Step(FrameTime, click: () => method.Invoke(script, number == null ? null : new object[] { number.Value }));
         return null;
     }
 

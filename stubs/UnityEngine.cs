@@ -502,7 +502,8 @@ namespace UnityEngine
             }
         }
 
-        public static void Step(float deltaTime, bool mouseDown = false, bool escapeUp = false)
+        // A button's click comes after Start, as the UI's own Update gives it.
+        public static void Step(float deltaTime, bool mouseDown = false, bool escapeUp = false, Action click = null)
         {
             Time.deltaTime = deltaTime;
             Time.now += deltaTime;
@@ -517,6 +518,7 @@ namespace UnityEngine
                     Send(script, "Start");
                 }
             }
+            click?.Invoke();
             foreach (var script in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (Live(script) && script.started)
