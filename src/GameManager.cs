@@ -100,7 +100,7 @@ public class GameManager : MonoBehaviour {
         pooledObjects = new List<GameObject>();
 
 		for (int i = 0; i < pooledAmount; i++) {
-			GameObject obj = (GameObject)Instantiate(pooledObject);
+			GameObject obj = Instantiate(pooledObject);
 			obj.name = "RingPrefab" + i.ToString();
 			obj.SetActive(false);
 			pooledObjects.Add(obj);
@@ -326,7 +326,7 @@ public class GameManager : MonoBehaviour {
     {
         
 
-		lastRing = Instantiate(RingPrefab) as GameObject;
+		lastRing = Instantiate(RingPrefab);
         lastRing.transform.position = new Vector3(0f, 3f, 0f);
         lastRing.GetComponent<MovePingPong>().enabled = true;
 

@@ -13,7 +13,7 @@ public class ObjectPoolScript : MonoBehaviour {
 	void Start () {
 		pooledObjects = new List<GameObject>();
 		for (int i = 0; i < pooledAmount; i++) {
-			GameObject obj = (GameObject)Instantiate(pooledObject);
+			GameObject obj = Instantiate(pooledObject);
 			obj.SetActive(false);
 			pooledObjects.Add(obj);
 		}
@@ -26,7 +26,7 @@ public class ObjectPoolScript : MonoBehaviour {
 		{
 			if(pooledObjects[i] == null)
 			{
-				GameObject obj = (GameObject)Instantiate (pooledObject);
+				GameObject obj = Instantiate (pooledObject);
 				obj.SetActive (false);
 				pooledObjects [i] = obj;
 				return pooledObjects [i];
@@ -36,7 +36,7 @@ public class ObjectPoolScript : MonoBehaviour {
 			}
 		}
 		if (willGrow) {
-			GameObject obj = (GameObject)Instantiate (pooledObject);
+			GameObject obj = Instantiate (pooledObject);
 			pooledObjects.Add (obj);
 			return obj;
 		}

@@ -11,9 +11,9 @@ namespace UnityEngine
         public string name;
         internal bool destroyed;
 
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
-            var source = (GameObject)original;
+            var source = original as GameObject;
             var copy = source.Copy(null);
             copy.name += "(Clone)";
             copy.transform.position = source.transform.position;
@@ -21,7 +21,7 @@ namespace UnityEngine
             {
                 copy.Notify(true);
             }
-            return copy;
+            return copy as T;
         }
 
         public static void Destroy(Object obj)
