@@ -205,8 +205,7 @@ public class GameManager : MonoBehaviour {
                 go.GetComponent<MovePingPong>().isRotating = true;
 
 
-                Transform[] allChildren = go.GetComponentsInChildren<Transform>();
-                foreach (Transform child in allChildren)
+                foreach (Transform child in go.GetComponentsInChildren<Transform>())
                 {
                     if (child.gameObject.tag == "BottomCollider")
                     {
@@ -250,8 +249,7 @@ public class GameManager : MonoBehaviour {
 
                     go.GetComponent<MovePingPong>().isRotating = true;
 
-                    Transform[] allChildren = go.GetComponentsInChildren<Transform>();
-                    foreach (Transform child in allChildren)
+                    foreach (Transform child in go.GetComponentsInChildren<Transform>())
                     {
                         if (child.gameObject.tag == "BottomCollider")
                         {
