@@ -5,7 +5,7 @@ public class MovePendulum : MonoBehaviour {
     public float speed = 2;
     public float angle = 20; // Angle left/right of start
 
-    float startTime;
+    float elapsedTime;
     Quaternion qStart;
     Quaternion qEnd;
 
@@ -22,9 +22,9 @@ public class MovePendulum : MonoBehaviour {
     void Update()
     {
         // Make our time go
-        startTime += Time.deltaTime;
+        elapsedTime += Time.deltaTime;
 
         // Lerp between each endpoint, using a sine function to make our value (0-1)
-        transform.rotation = Quaternion.Lerp(qStart, qEnd, (Mathf.Sin(startTime * speed + Mathf.PI / 2) + 1) / 2);
+        transform.rotation = Quaternion.Lerp(qStart, qEnd, (Mathf.Sin(elapsedTime * speed + Mathf.PI / 2) + 1) / 2);
     }
 }
