@@ -28,7 +28,7 @@ public class GameManager : MonoBehaviour {
     public Material materialBackground;
     public Material MaterialStickBase;
 
-    float scaleRing = 1.8f;
+    float ringSpawnHeight = 1.8f;
     float scaleDownRing = 0.1f;
     public GameObject staticRing1;
     public GameObject staticRing2;
@@ -62,7 +62,7 @@ public class GameManager : MonoBehaviour {
     public GameObject pooledObject;
 	public int pooledAmount = 20;
 	public List<GameObject> pooledObjects;
-    int s = 0;
+    int nextRingIndex = 0;
     public GameObject collisionPlane;
 
     public GameObject NoAdsButton;
@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour {
         if (score != 0 && (score % 20) == 0  && spawnedPlane == false)
         {
             spawnedPlane = true;
-            s = 0;
+            nextRingIndex = 0;
             RingAt10Pos = GameObject.Find("RingPrefab" + 10);
             planePrefab.SetActive(true);
             if (RingAt10Pos.GetComponent<Rigidbody>() != null)
@@ -228,7 +228,7 @@ public class GameManager : MonoBehaviour {
         {
             if (score != 0 && score > 10 && (score % 10) == 0  && spawnedPlane == false)
             {
-                s = 10;
+                nextRingIndex = 10;
                 RingAt20Pos = GameObject.Find("RingPrefab" + 0);
                 planePrefab2.SetActive(true);
                 if (RingAt20Pos.GetComponent<Rigidbody>() != null)
@@ -286,28 +286,28 @@ public class GameManager : MonoBehaviour {
             score++;
             c = 0;
 
-            lastRing = pooledObjects[s];
-            s++;
+            lastRing = pooledObjects[nextRingIndex];
+            nextRingIndex++;
             gameOverObject.transform.parent = null;
             lastRing.transform.position = Vector3.zero;
             lastRing.transform.localRotation = Quaternion.identity;
             lastRing.SetActive(true);
-            scaleRing -= 0.0001f;
+            ringSpawnHeight -= 0.0001f;
             if (count % 4 == 0)
             {
-                lastRing.transform.position = new Vector3(-2, gameOverObject.transform.position.y + scaleRing, 0);
+                lastRing.transform.position = new Vector3(-2, gameOverObject.transform.position.y + ringSpawnHeight, 0);
             }
             else if (count % 4 == 1)
             {
-                lastRing.transform.position = new Vector3(0, gameOverObject.transform.position.y + scaleRing, -2);
+                lastRing.transform.position = new Vector3(0, gameOverObject.transform.position.y + ringSpawnHeight, -2);
             }
             else if (count % 4 == 2)
             {
-                lastRing.transform.position = new Vector3(2, gameOverObject.transform.position.y + scaleRing, 0);
+                lastRing.transform.position = new Vector3(2, gameOverObject.transform.position.y + ringSpawnHeight, 0);
             }
             else if (count % 4 == 3)
             {
-                lastRing.transform.position = new Vector3(0, gameOverObject.transform.position.y + scaleRing, 2);
+                lastRing.transform.position = new Vector3(0, gameOverObject.transform.position.y + ringSpawnHeight, 2);
             }
             gameOverObject.transform.parent = lastStick.transform;
             ScaleRing = lastRing.transform.localScale;
